@@ -1,5 +1,5 @@
 using System.Net.Http.Headers;
-using System.Net.Http.Json;
+using System.Text;
 using System.Text.Json;
 using VibeType.Core.Interfaces;
 using VibeType.Core.Models;
@@ -40,7 +40,7 @@ namespace VibeType.Core.Services
             var messages = new List<object>();
             if (!string.IsNullOrWhiteSpace(systemPrompt)) messages.Add(new { role = "system", content = systemPrompt });
             messages.Add(new { role = "user", content = text });
-            using var json = await SendAsync(HttpMethod.Post, "chat/completions", apiKey, JsonContent.Create(new { model, messages }));
+            using var json = await SendAsync(HttpMethod.Post, "chat/completions", apiKey, new StringContent(JsonSerializer.Serialize(new { model, messages }), Encoding.UTF8, "application/json"));
             var root = json.RootElement;
             return new LlmResult(root.GetProperty("choices")[0].GetProperty("message").GetProperty("content").GetString()!,
                 root.GetProperty("usage").GetProperty("total_tokens").GetInt32());
