@@ -1,5 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Hosting;
+using VibeType.Client.Platforms.Windows;
 using VibeType.Client.Services;
 using VibeType.Client.Views;
 using VibeType.Core.Interfaces;
@@ -12,9 +13,7 @@ public static class MauiProgram
 {
     public static MauiApp CreateMauiApp() => CreateBuilder().Build();
 
-    /// <summary>
-    /// The builder with every class registered; the stand-in host adds its devices to it before building.
-    /// </summary>
+    // The stand-in host puts its devices in place of the Windows classes before building.
     public static MauiAppBuilder CreateBuilder()
     {
         var builder = MauiApp.CreateBuilder();
@@ -24,6 +23,13 @@ public static class MauiProgram
             .AddSingleton<IHistoryService, HistoryService>()
             .AddSingleton<IOpenAIService, OpenAIService>()
             .AddSingleton<ILocalWhisperService, LocalWhisperService>()
+            .AddSingleton<IGlobalKeyboardHook, GlobalKeyboardHook>()
+            .AddSingleton<IAudioRecorder, AudioRecorder>()
+            .AddSingleton<IInputInjector, InputInjector>()
+            .AddSingleton<ITrayIcon, TrayIcon>()
+            .AddSingleton<ISoundService, SoundService>()
+            .AddSingleton<ISystemAudioService, SystemAudioService>()
+            .AddSingleton<IAutostartService, AutostartService>()
             .AddSingleton<DictationOrchestrator>()
             .AddSingleton<UpdateService>()
             .AddTransient<SettingsViewModel>()
