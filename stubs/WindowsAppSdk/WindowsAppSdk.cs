@@ -13,11 +13,9 @@ namespace Windows.Graphics
 
 namespace Microsoft.UI
 {
-    public record struct WindowId(ulong Value);
-
     public static class Win32Interop
     {
-        public static WindowId GetWindowIdFromWindow(IntPtr hwnd) => new((ulong)hwnd);
+        public static IntPtr GetWindowIdFromWindow(IntPtr hwnd) => hwnd;
     }
 }
 
@@ -25,7 +23,7 @@ namespace WinRT.Interop
 {
     public static class WindowNative
     {
-        public static IntPtr GetWindowHandle(object target) => (IntPtr)((Microsoft.UI.Xaml.Window)target).AppWindow.Id.Value;
+        public static IntPtr GetWindowHandle(object target) => ((Microsoft.UI.Xaml.Window)target).AppWindow.Id;
     }
 }
 
@@ -36,7 +34,6 @@ namespace Microsoft.UI.Xaml
         public Window() => AppWindow = new AppWindow(this);
         public AppWindow AppWindow { get; }
         public event EventHandler? Closed;
-        public void Activate() => AppWindow.Show();
 
         public void Close()
         {
@@ -68,26 +65,24 @@ namespace Microsoft.UI.Windowing
         {
             _window = window;
             Windows.Add(this);
-            Id = new((ulong)Windows.Count);
+            Id = Windows.Count;
         }
 
-        /// <summary>Each change to a window, for the host to print.</summary>
         public static event Action<AppWindow, string>? Changed;
         public event Action<AppWindow, AppWindowClosingEventArgs>? Closing;
-        public WindowId Id { get; }
+        public IntPtr Id { get; }
         public string Title { get; set; } = string.Empty;
         public SizeInt32 Size { get; private set; }
         public PointInt32 Position { get; private set; }
         public bool IsVisible { get; private set; }
-        public bool IsShownInSwitchers { set => Report(value ? "shown in the taskbar" : "hidden from the taskbar"); }
+        public bool IsShownInSwitchers { set => Report($"shown in switchers: {value}"); }
 
-        public static AppWindow GetFromWindowId(WindowId windowId) => Windows[(int)windowId.Value - 1];
+        public static AppWindow GetFromWindowId(IntPtr windowId) => Windows[(int)windowId - 1];
         public void Resize(SizeInt32 size) => Report($"resized to {(Size = size).Width}x{size.Height}");
         public void Move(PointInt32 position) => Report($"moved to {(Position = position).X},{position.Y}");
-        public void Show() { IsVisible = true; Report("shown"); }
-        public void Hide() { IsVisible = false; Report("hidden"); }
+        public void Show() => Report($"visible: {IsVisible = true}");
+        public void Hide() => Report($"visible: {IsVisible = false}");
 
-        /// <summary>What the title bar's close button does.</summary>
         public void RequestClose()
         {
             var args = new AppWindowClosingEventArgs();
@@ -96,7 +91,6 @@ namespace Microsoft.UI.Windowing
         }
 
         internal void Report(string change) => Changed?.Invoke(this, change);
-
     }
 }
 
@@ -104,7 +98,6 @@ namespace Microsoft.Windows.Foundation.UndockedRegFreeWinRTCS
 {
     public static class NativeMethods
     {
-        // The stand-in has no runtime to load.
         public static int WindowsAppRuntime_EnsureIsLoaded() => 0;
     }
 }

@@ -1,8 +1,6 @@
-// Stand-in for what Windows and WinUI do for the app: a UI thread with its dispatcher and the
-// platform part of MainThread, AppInfo, and handlers whose native windows are the Windows App SDK
-// stand-in's. It prints what a person would read in the settings window.
+// Stand-in for what Windows and WinUI do for the app: a UI thread with its dispatcher, the platform
+// part of MainThread, AppInfo, and handlers whose native windows are the Windows App SDK stand-in's.
 using System.Collections.Concurrent;
-using System.Reflection;
 using HarmonyLib;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
@@ -13,12 +11,11 @@ using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Hosting;
 using Microsoft.Maui.Platform;
 using VibeType.Client;
-using VibeType.Client.Views;
 using NativeWindow = Microsoft.UI.Xaml.Window;
 
 namespace VibeType.WindowsHost;
 
-public sealed class HostRuntime : SynchronizationContext, IDispatcher, IDispatcherProvider, IAppInfo
+public class HostRuntime : SynchronizationContext, IDispatcher, IDispatcherProvider, IAppInfo
 {
     private static readonly HostRuntime Ui = new();
     private readonly BlockingCollection<Action> _queue = new();
@@ -26,7 +23,7 @@ public sealed class HostRuntime : SynchronizationContext, IDispatcher, IDispatch
 
     public bool IsDispatchRequired => Thread.CurrentThread != _thread;
     public bool Dispatch(Action action) { _queue.Add(action); return true; }
-    public bool DispatchDelayed(TimeSpan delay, Action action) { Task.Delay(delay).ContinueWith(_ => Dispatch(action)); return true; }
+    public bool DispatchDelayed(TimeSpan delay, Action action) => throw new NotSupportedException();
     public IDispatcherTimer CreateTimer() => throw new NotSupportedException();
     public IDispatcher? GetForCurrentThread() => IsDispatchRequired ? null : this;
     public override void Post(SendOrPostCallback d, object? state) => Dispatch(() => d(state));
@@ -41,17 +38,13 @@ public sealed class HostRuntime : SynchronizationContext, IDispatcher, IDispatch
     public AppPackagingModel PackagingModel => AppPackagingModel.Unpackaged;
     public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
 
-    /// <summary>
-    /// Starts the UI thread, builds the app through MauiProgram with the device stand-ins and opens
-    /// its first window, as WinUI's launch does; returns the app's services.
-    /// </summary>
     public static IServiceProvider Start(string? microphoneWav)
     {
         var started = new TaskCompletionSource<IServiceProvider>();
         Ui._thread = new Thread(() =>
         {
             SetSynchronizationContext(Ui);
-            Ui.Dispatch(() => started.SetResult(Launch(microphoneWav)));
+            started.SetResult(Launch(microphoneWav));
             foreach (var action in Ui._queue.GetConsumingEnumerable()) action();
         });
         Ui._thread.Start();
@@ -61,21 +54,16 @@ public sealed class HostRuntime : SynchronizationContext, IDispatcher, IDispatch
     private static IServiceProvider Launch(string? microphoneWav)
     {
         DispatcherProvider.SetCurrent(Ui);
-        typeof(AppInfo).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, [Ui]);
+        AccessTools.Method(typeof(AppInfo), "SetCurrent").Invoke(null, [Ui]);
         var harmony = new Harmony("VibeType.WindowsHost");
-        harmony.Patch(AccessTools.PropertyGetter(typeof(MainThread), "PlatformIsMainThread"), new HarmonyMethod(typeof(HostRuntime), nameof(IsMainThread)));
-        harmony.Patch(AccessTools.Method(typeof(MainThread), "PlatformBeginInvokeOnMainThread"), new HarmonyMethod(typeof(HostRuntime), nameof(BeginInvoke)));
+        harmony.Patch(AccessTools.PropertyGetter(typeof(MainThread), "PlatformIsMainThread"), new(typeof(HostRuntime), nameof(IsMainThread)));
+        harmony.Patch(AccessTools.Method(typeof(MainThread), "PlatformBeginInvokeOnMainThread"), new(typeof(HostRuntime), nameof(BeginInvoke)));
 
         var builder = MauiProgram.CreateBuilder();
-        builder.ConfigureMauiHandlers(h => h.AddHandler<Microsoft.Maui.Controls.Application, HostApplicationHandler>().AddHandler<Microsoft.Maui.Controls.Window, HostWindowHandler>());
+        builder.ConfigureMauiHandlers(h => h.AddHandler<Microsoft.Maui.Controls.Application, ApplicationHandler>().AddHandler<Microsoft.Maui.Controls.Window, WindowHandler>());
         Devices.Add(builder.Services, microphoneWav);
         var services = builder.Build().Services;
         var app = services.GetRequiredService<IApplication>();
-        ((Microsoft.Maui.Controls.Application)app).DescendantAdded += (_, e) =>
-        {
-            if (e.Element is SettingsPage page) Devices.Print($"settings: {page.FindByName<Label>("VersionText").Text}");
-            if (e.Element is Label label) label.PropertyChanged += (_, p) => { if (p.PropertyName == "Text") Devices.Print($"settings: {label.Text}"); };
-        };
         app.ToHandler(new MauiContext(services));
         app.Handler!.Invoke(nameof(IApplication.OpenWindow), new OpenWindowRequest());
         return services;
@@ -84,10 +72,8 @@ public sealed class HostRuntime : SynchronizationContext, IDispatcher, IDispatch
     private static bool IsMainThread(ref bool __result) { __result = !Ui.IsDispatchRequired; return false; }
 
     private static bool BeginInvoke(Action action) { Ui.Dispatch(action); return false; }
-}
 
-internal sealed class HostApplicationHandler() : ElementHandler<IApplication, object>(new PropertyMapper<IApplication, HostApplicationHandler>(),
-    new CommandMapper<IApplication, HostApplicationHandler>
+    private class ApplicationHandler() : ElementHandler<IApplication, object>(new PropertyMapper<IApplication, ApplicationHandler>(), new CommandMapper<IApplication, ApplicationHandler>
     {
         // The request's state names the window that Application.OpenWindow waits to have created.
         [nameof(IApplication.OpenWindow)] = (handler, app, args) =>
@@ -99,20 +85,21 @@ internal sealed class HostApplicationHandler() : ElementHandler<IApplication, ob
         },
         [nameof(IApplication.CloseWindow)] = (handler, app, args) => ((NativeWindow)((IWindow)args!).Handler!.PlatformView!).Close(),
     })
-{
-    protected override object CreatePlatformElement() => new();
-}
-
-internal sealed class HostWindowHandler() : ElementHandler<IWindow, NativeWindow>(new PropertyMapper<IWindow, HostWindowHandler>())
-{
-    protected override NativeWindow CreatePlatformElement() => new();
-
-    protected override void ConnectHandler(NativeWindow platformView)
     {
-        platformView.AppWindow.Title = VirtualView.Title ?? "VibeType";
-        platformView.Activate();
-        platformView.AppWindow.Resize(new((int)VirtualView.Width, (int)VirtualView.Height));
-        if (!double.IsNaN(VirtualView.X)) platformView.AppWindow.Move(new((int)VirtualView.X, (int)VirtualView.Y));
-        platformView.Closed += (_, _) => VirtualView.Destroying();
+        protected override object CreatePlatformElement() => new();
+    }
+
+    private class WindowHandler() : ElementHandler<IWindow, NativeWindow>(new PropertyMapper<IWindow, WindowHandler>())
+    {
+        protected override NativeWindow CreatePlatformElement() => new();
+
+        protected override void ConnectHandler(NativeWindow platformView)
+        {
+            platformView.AppWindow.Title = VirtualView.Title ?? "VibeType";
+            platformView.AppWindow.Show();
+            platformView.AppWindow.Resize(new((int)VirtualView.Width, (int)VirtualView.Height));
+            if (!double.IsNaN(VirtualView.X)) platformView.AppWindow.Move(new((int)VirtualView.X, (int)VirtualView.Y));
+            platformView.Closed += (_, _) => VirtualView.Destroying();
+        }
     }
 }

@@ -1,53 +1,30 @@
-// The stand-in host's console: starts the app (an optional WAV file is the microphone's input),
+// The stand-in host's console: starts the app (a WAV file given is what the microphone hears),
 // prints what the app does to its windows and devices, and takes one typed command a line.
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.UI.Windowing;
+using VibeType.Client.Views;
 using VibeType.Core.Interfaces;
 using VibeType.WindowsHost;
 
 AppWindow.Changed += (window, change) => Devices.Print($"window {window.Title}: {change}");
 var services = HostRuntime.Start(args.FirstOrDefault());
-var tray = (HostTray)services.GetRequiredService<ITrayIcon>();
-var keyboard = (HostKeyboard)services.GetRequiredService<IGlobalKeyboardHook>();
-
-while (Console.ReadLine() is { } line)
+var tray = (Devices)services.GetRequiredService<ITrayIcon>();
+var keyboard = (Devices)services.GetRequiredService<IGlobalKeyboardHook>();
+while (Console.ReadLine()?.Trim() is { } command)
 {
-    var command = line.Trim();
-    try
+    await MainThread.InvokeOnMainThreadAsync(() =>
     {
-        await MainThread.InvokeOnMainThreadAsync(() =>
-    {
-        if (tray.Raise(command)) return;
-        switch (command)
-        {
-            case "hotkey down": keyboard.Press(false, true); break;
-            case "hotkey up": keyboard.Press(false, false); break;
-            case "llm down": keyboard.Press(true, true); break;
-            case "llm up": keyboard.Press(true, false); break;
-            case "close": SettingsWindow.Close(); break;
-            default:
-                if (command.StartsWith("press ")) SettingsWindow.Press(command[6..]);
-                else Devices.Print($"unknown command: {command}");
-                break;
-        }
+        var page = Application.Current!.Windows.Select(w => w.Page).OfType<SettingsPage>().FirstOrDefault();
+        var button = page?.GetVisualTreeDescendants().OfType<Button>().FirstOrDefault(b => "press " + b.Text == command);
+        var trayEvent = typeof(ITrayIcon).GetEvents().FirstOrDefault(e => command != "" && e.Name.StartsWith(command, StringComparison.OrdinalIgnoreCase));
+        if (trayEvent != null) tray.Raise(trayEvent.Name, EventArgs.Empty);
+        else if (command.Split(' ') is [var key and ("hotkey" or "llm"), var move and ("down" or "up")])
+            keyboard.Raise(key == "hotkey" ? "CtrlAltStateChanged" : "SecondaryHotkeyStateChanged", move == "down");
+        else if (button != null) ((IButton)button).Clicked();
+        else if (command == "close" && page != null) ((Microsoft.UI.Xaml.Window)page.Window.Handler!.PlatformView!).AppWindow.RequestClose();
+        else Devices.Print($"not understood now: {command}");
     });
-    }
-    catch (InvalidOperationException)
-    {
-        Devices.Print($"nothing to {command}: the settings window is not open");
-    }
-}
-
-internal static class SettingsWindow
-{
-    private static ContentPage Page => Application.Current!.Windows.Select(w => w.Page).OfType<VibeType.Client.Views.SettingsPage>().First();
-
-    // As the title bar's close button would.
-    public static void Close() => ((Microsoft.UI.Xaml.Window)Page.Window.Handler!.PlatformView!).AppWindow.RequestClose();
-
-    public static void Press(string text) =>
-        ((IButton)Page.GetVisualTreeDescendants().OfType<Button>().First(b => b.Text == text)).Clicked();
 }

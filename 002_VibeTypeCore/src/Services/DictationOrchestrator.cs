@@ -15,29 +15,17 @@ public class DictationOrchestrator(IGlobalKeyboardHook keyboardHook, IAudioRecor
     private DateTimeOffset _startTime;
 
     // While paused the hotkeys do nothing: a press starts a dictation only from Idle.
-    public bool IsPaused
-    {
-        get => _isPaused;
-        set
-        {
-            _isPaused = value;
-            SetState(value ? DictationState.Paused : DictationState.Idle);
-        }
-    }
+    public bool IsPaused { get => _isPaused; set => SetState((_isPaused = value) ? DictationState.Paused : DictationState.Idle); }
 
     public void Initialize()
     {
         _settings = settingsService.LoadSettings();
         keyboardHook.SetHotkeyCombo(_settings.HotkeyCombo);
         keyboardHook.SetSecondaryHotkeyCombo(_settings.SecondaryHotkeyCombo);
-        keyboardHook.CtrlAltStateChanged += OnHotkeyStateChanged;
-        keyboardHook.SecondaryHotkeyStateChanged += OnSecondaryHotkeyStateChanged;
+        keyboardHook.CtrlAltStateChanged += (_, pressed) => OnHotkey(pressed, false);
+        keyboardHook.SecondaryHotkeyStateChanged += (_, pressed) => OnHotkey(pressed, true);
         SetState(DictationState.Idle);
     }
-
-    private void OnHotkeyStateChanged(object? sender, bool pressed) => OnHotkey(pressed, false);
-
-    private void OnSecondaryHotkeyStateChanged(object? sender, bool pressed) => OnHotkey(pressed, true);
 
     private async void OnHotkey(bool pressed, bool useLlm)
     {
@@ -104,21 +92,10 @@ public class DictationOrchestrator(IGlobalKeyboardHook keyboardHook, IAudioRecor
                 (text, tokens, modelName) = (result.Text, result.TokensUsed, settings.LlmModel);
             }
 
-            if (!string.IsNullOrWhiteSpace(text))
-            {
-                await inputInjector.TypeTextAsync(text);
-            }
+            if (!string.IsNullOrWhiteSpace(text)) await inputInjector.TypeTextAsync(text);
 
-            await historyService.AddRecordingAsync(new RecordingModel
-            {
-                Timestamp = _startTime,
-                AudioPath = audioPath,
-                Transcript = text,
-                Duration = duration,
-                TokensUsed = tokens,
-                ModelName = modelName,
-                IsLocalModel = settings.UseLocalModel
-            });
+            await historyService.AddRecordingAsync(new RecordingModel { Timestamp = _startTime, AudioPath = audioPath, Transcript = text, Duration = duration,
+                TokensUsed = tokens, ModelName = modelName, IsLocalModel = settings.UseLocalModel });
             SetState(DictationState.Idle);
         }
         catch (Exception ex)
@@ -140,10 +117,5 @@ public class DictationOrchestrator(IGlobalKeyboardHook keyboardHook, IAudioRecor
         trayIcon.SetTooltip($"VibeType - {state}");
     }
 
-    public void Dispose()
-    {
-        keyboardHook.CtrlAltStateChanged -= OnHotkeyStateChanged;
-        keyboardHook.SecondaryHotkeyStateChanged -= OnSecondaryHotkeyStateChanged;
-        keyboardHook.Dispose();
-    }
+    public void Dispose() => keyboardHook.Dispose();
 }

@@ -9,7 +9,7 @@ public class LocalWhisperService(ISettingsService settingsService) : ILocalWhisp
 {
     private static readonly HttpClient Http = new();
 
-    public LocalModelType CurrentModelType { get; private set; } = LocalModelType.Base;
+    public LocalModelType CurrentModelType { get; private set; }
 
     public string ModelName => CurrentModelType switch
     {
@@ -34,22 +34,17 @@ public class LocalWhisperService(ISettingsService settingsService) : ILocalWhisp
         response.EnsureSuccessStatusCode();
         var total = response.Content.Headers.ContentLength ?? 0;
         Directory.CreateDirectory(Path.GetDirectoryName(ModelPath)!);
-        // Written under another name first, so a broken download never counts as downloaded.
-        var partPath = ModelPath + ".part";
-        await using (var source = await response.Content.ReadAsStreamAsync())
-        await using (var target = File.Create(partPath))
+        await using var source = await response.Content.ReadAsStreamAsync();
+        await using var target = File.Create(ModelPath);
+        var buffer = new byte[81920];
+        long done = 0;
+        int read;
+        while ((read = await source.ReadAsync(buffer)) > 0)
         {
-            var buffer = new byte[81920];
-            long done = 0;
-            int read;
-            while ((read = await source.ReadAsync(buffer)) > 0)
-            {
-                await target.WriteAsync(buffer.AsMemory(0, read));
-                done += read;
-                if (total > 0) progress?.Report((int)(done * 100 / total));
-            }
+            await target.WriteAsync(buffer.AsMemory(0, read));
+            done += read;
+            if (total > 0) progress?.Report((int)(done * 100 / total));
         }
-        File.Move(partPath, ModelPath, true);
     }
 
     public async Task<string> TranscribeAudioAsync(string filePath, string? apiKey = null, string? language = null, string? initialPrompt = null)

@@ -1,5 +1,4 @@
 using System.Text.Json;
-using System.Text.Json.Serialization;
 using VibeType.Core.Interfaces;
 using VibeType.Core.Models;
 
@@ -9,7 +8,7 @@ public class SettingsService : ISettingsService
 {
     public static string DataFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "VibeType");
 
-    internal static readonly JsonSerializerOptions JsonOptions = new() { WriteIndented = true, Converters = { new JsonStringEnumConverter() } };
+    internal static readonly JsonSerializerOptions JsonOptions = new() { WriteIndented = true };
 
     private static string SettingsPath => Path.Combine(DataFolder, "settings.json");
 

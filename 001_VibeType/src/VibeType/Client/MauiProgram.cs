@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Hosting;
-using VibeType.Client.Platforms.Windows;
 using VibeType.Client.Services;
 using VibeType.Client.Views;
 using VibeType.Core.Interfaces;
@@ -13,7 +12,7 @@ public static class MauiProgram
 {
     public static MauiApp CreateMauiApp() => CreateBuilder().Build();
 
-    // The stand-in host puts its devices in place of the Windows classes before building.
+    // The stand-in host adds its devices before building.
     public static MauiAppBuilder CreateBuilder()
     {
         var builder = MauiApp.CreateBuilder();
@@ -23,13 +22,6 @@ public static class MauiProgram
             .AddSingleton<IHistoryService, HistoryService>()
             .AddSingleton<IOpenAIService, OpenAIService>()
             .AddSingleton<ILocalWhisperService, LocalWhisperService>()
-            .AddSingleton<IGlobalKeyboardHook, GlobalKeyboardHook>()
-            .AddSingleton<IAudioRecorder, AudioRecorder>()
-            .AddSingleton<IInputInjector, InputInjector>()
-            .AddSingleton<ITrayIcon, TrayIcon>()
-            .AddSingleton<ISoundService, SoundService>()
-            .AddSingleton<ISystemAudioService, SystemAudioService>()
-            .AddSingleton<IAutostartService, AutostartService>()
             .AddSingleton<DictationOrchestrator>()
             .AddSingleton<UpdateService>()
             .AddTransient<SettingsViewModel>()
