@@ -1,5 +1,5 @@
-// Stand-in for what Windows and WinUI do for the app: a UI thread with its dispatcher, the platform
-// part of MainThread, AppInfo, and handlers whose native windows are the Windows App SDK stand-in's.
+// Stand-in for what Windows and WinUI do for the app: a UI thread and dispatcher, MainThread's
+// platform part, AppInfo, native windows (the Windows App SDK stand-in's); it prints label changes.
 using System.Collections.Concurrent;
 using HarmonyLib;
 using Microsoft.Extensions.DependencyInjection;
@@ -64,6 +64,10 @@ public class HostRuntime : SynchronizationContext, IDispatcher, IDispatcherProvi
         Devices.Add(builder.Services, microphoneWav);
         var services = builder.Build().Services;
         var app = services.GetRequiredService<IApplication>();
+        ((Microsoft.Maui.Controls.Application)app).DescendantAdded += (_, e) =>
+        {
+            if (e.Element is Label label) label.PropertyChanged += (_, p) => { if (p.PropertyName == "Text") Devices.Print($"label: {label.Text}"); };
+        };
         app.ToHandler(new MauiContext(services));
         app.Handler!.Invoke(nameof(IApplication.OpenWindow), new OpenWindowRequest());
         return services;

@@ -14,7 +14,6 @@ public class DictationOrchestrator(IGlobalKeyboardHook keyboardHook, IAudioRecor
     private bool _useLlm;
     private DateTimeOffset _startTime;
 
-    // While paused the hotkeys do nothing: a press starts a dictation only from Idle.
     public bool IsPaused { get => _isPaused; set => SetState((_isPaused = value) ? DictationState.Paused : DictationState.Idle); }
 
     public void Initialize()

@@ -58,7 +58,6 @@ public partial class SettingsViewModel : ObservableObject
     public LocalModelType[] LocalModels { get; } = Enum.GetValues<LocalModelType>();
     public AudioAction[] AudioActions { get; } = Enum.GetValues<AudioAction>();
 
-    // "LeftCtrlRightShift" reads "Left Ctrl + Right Shift".
     public List<HotkeyComboItem> HotkeyCombos { get; } = Enum.GetValues<HotkeyCombo>().Select(c => new HotkeyComboItem
     {
         Value = c,
