@@ -1,5 +1,4 @@
-# Stand-in for the OpenAI API on 127.0.0.1: lists its models, transcribes with Debian's pocketsphinx
-# and answers chat with the user's text, its words counted as tokens. Usage: server.py [PORT]
+# Stand-in for the OpenAI API: models, pocketsphinx transcription, echoing chat. Usage: server.py [PORT]
 import email, json, subprocess, sys, tempfile
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 

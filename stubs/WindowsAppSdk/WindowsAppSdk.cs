@@ -1,5 +1,4 @@
-// Stand-in for the Windows App SDK types the client uses: a window keeps its size, position and
-// visibility and reports each change; nothing is drawn.
+// Stand-in for the Windows App SDK types the client uses: windows report each change, drawing nothing.
 using System;
 using System.Collections.Generic;
 using Microsoft.UI.Windowing;

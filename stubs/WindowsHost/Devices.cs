@@ -1,5 +1,4 @@
-// Stand-ins for the devices behind the Windows classes. The tray icon, keyboard, target window and
-// speakers print each call the app makes to them; typed commands raise their events.
+// Stand-ins for the devices behind the Windows classes: each prints the calls the app makes to it.
 using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
 using VibeType.Core.Interfaces;
@@ -34,7 +33,6 @@ public class Devices : DispatchProxy
     }
 }
 
-// What the microphone hears is the WAV file given on the command line.
 public class HostMicrophone(string? wav) : IAudioRecorder
 {
     public string[] GetMicrophones() => ["Stand-in microphone"];

@@ -1,9 +1,10 @@
-// Stand-in for what Windows and WinUI do for the app: a UI thread and dispatcher, MainThread's
-// platform part, AppInfo, native windows (the Windows App SDK stand-in's); it prints label changes.
+// Stand-in for what Windows and WinUI do for the app: a UI thread, dispatcher, AppInfo, screen
+// reader and native windows.
 using System.Collections.Concurrent;
 using HarmonyLib;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
+using Microsoft.Maui.Accessibility;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Dispatching;
@@ -55,6 +56,7 @@ public class HostRuntime : SynchronizationContext, IDispatcher, IDispatcherProvi
     {
         DispatcherProvider.SetCurrent(Ui);
         AccessTools.Method(typeof(AppInfo), "SetCurrent").Invoke(null, [Ui]);
+        AccessTools.Method(typeof(SemanticScreenReader), "SetDefault").Invoke(null, [Devices.Create<ISemanticScreenReader, Devices>()]);
         var harmony = new Harmony("VibeType.WindowsHost");
         harmony.Patch(AccessTools.PropertyGetter(typeof(MainThread), "PlatformIsMainThread"), new(typeof(HostRuntime), nameof(IsMainThread)));
         harmony.Patch(AccessTools.Method(typeof(MainThread), "PlatformBeginInvokeOnMainThread"), new(typeof(HostRuntime), nameof(BeginInvoke)));
@@ -64,10 +66,6 @@ public class HostRuntime : SynchronizationContext, IDispatcher, IDispatcherProvi
         Devices.Add(builder.Services, microphoneWav);
         var services = builder.Build().Services;
         var app = services.GetRequiredService<IApplication>();
-        ((Microsoft.Maui.Controls.Application)app).DescendantAdded += (_, e) =>
-        {
-            if (e.Element is Label label) label.PropertyChanged += (_, p) => { if (p.PropertyName == "Text") Devices.Print($"label: {label.Text}"); };
-        };
         app.ToHandler(new MauiContext(services));
         app.Handler!.Invoke(nameof(IApplication.OpenWindow), new OpenWindowRequest());
         return services;
@@ -79,7 +77,6 @@ public class HostRuntime : SynchronizationContext, IDispatcher, IDispatcherProvi
 
     private class ApplicationHandler() : ElementHandler<IApplication, object>(new PropertyMapper<IApplication, ApplicationHandler>(), new CommandMapper<IApplication, ApplicationHandler>
     {
-        // The request's state names the window that Application.OpenWindow waits to have created.
         [nameof(IApplication.OpenWindow)] = (handler, app, args) =>
         {
             var context = new MauiContext(handler.MauiContext!.Services);

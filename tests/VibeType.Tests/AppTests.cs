@@ -23,9 +23,19 @@ public class AppTests
         await MainThread.InvokeOnMainThreadAsync(appWindow.RequestClose);
         Assert.False(appWindow.IsVisible);
         await MainThread.InvokeOnMainThreadAsync(() => tray.Raise("SettingsRequested", EventArgs.Empty));
-        await MainThread.InvokeOnMainThreadAsync(() => tray.Raise("Click", EventArgs.Empty));
         Assert.True(appWindow.IsVisible);
         Assert.Equal(2, await MainThread.InvokeOnMainThreadAsync(() => Application.Current!.Windows.Count));
+    }
+
+    [Fact]
+    public void MainPageCountsClicksAndAnnouncesThem()
+    {
+        TestHost.Get<ITrayIcon>();
+        var button = new Client.MainPage().FindByName<Button>("CounterBtn");
+        ((IButton)button).Clicked();
+        ((IButton)button).Clicked();
+        Assert.Equal("Clicked 2 times", button.Text);
+        Assert.Contains("SemanticScreenReader.Announce(Clicked 2 times)", TestHost.Output.ToString());
     }
 }
 
@@ -38,7 +48,7 @@ public class DictationTests : IDisposable
     {
         TestHost.NewDataFolder();
         var profile = new LlmPromptProfile { Prompt = "Tidy it." };
-        TestHost.Get<ISettingsService>().SaveSettings(new() { OpenAIBaseUrl = _server.Url, Language = "en", LlmPromptProfiles = [profile], SelectedProfileId = profile.Id });
+        TestHost.Get<ISettingsService>().SaveSettings(new() { OpenAIBaseUrl = _server.Url, LlmPromptProfiles = [profile], SelectedProfileId = profile.Id });
         _server.Answer("/audio/transcriptions", """{"text":" hello world "}""");
     }
 
@@ -196,7 +206,6 @@ public class UpdateTests : IDisposable
     {
         _server.Answers["/VibeTypeSetup.exe"] = (200, [1, 2, 3]);
         await _updates.CheckForUpdatesAsync();
-        // Starting the installer needs Windows' shell.
         await Record.ExceptionAsync(_updates.DownloadAndApplyUpdateAsync);
         Assert.Equal([1, 2, 3], File.ReadAllBytes(Path.Combine(Path.GetTempPath(), "VibeTypeSetup.exe")));
 

@@ -42,7 +42,6 @@ public class DictationOrchestrator(IGlobalKeyboardHook keyboardHook, IAudioRecor
     {
         try
         {
-            // Read again so that a saved change applies to the next dictation.
             _settings = settingsService.LoadSettings();
             _useLlm = useLlm;
             if (useLlm) soundService.PlayLlmStartSound(); else soundService.PlayStartSound();

@@ -22,7 +22,6 @@ public class HistoryService : IHistoryService
 
     public Task ClearHistoryAsync() => RemoveAsync(_ => true);
 
-    // A removed recording takes its audio file with it.
     private async Task RemoveAsync(Predicate<RecordingModel> match)
     {
         var recordings = await GetRecordingsAsync();

@@ -10,9 +10,6 @@ namespace VibeType.Client;
 
 public static class MauiProgram
 {
-    public static MauiApp CreateMauiApp() => CreateBuilder().Build();
-
-    // The stand-in host adds its devices before building.
     public static MauiAppBuilder CreateBuilder()
     {
         var builder = MauiApp.CreateBuilder();
