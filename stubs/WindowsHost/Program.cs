@@ -24,7 +24,7 @@ while (Console.ReadLine()?.Trim() is { } command)
         else if (command.Split(' ') is [var key and ("hotkey" or "llm"), var move and ("down" or "up")])
             keyboard.Raise(key == "hotkey" ? "CtrlAltStateChanged" : "SecondaryHotkeyStateChanged", move == "down");
         else if (button != null) ((IButton)button).Clicked();
-        else if (command == "show") views.ForEach(v => Devices.Print($"{views.IndexOf(v) + 1} {v.GetType().Name}: {Show(v)}"));
+        else if (command == "show") for (var i = 0; i < views.Count; i++) Devices.Print($"{i + 1} {views[i].GetType().Name}: {Show(views[i])}");
         else if (command.Split(' ', 3) is ["set", var number, var text] && int.TryParse(number, out var n) && views.ElementAtOrDefault(n - 1) is { } view && Set(view, text)) { }
         else if (command == "close" && page != null) ((Microsoft.UI.Xaml.Window)page.Window.Handler!.PlatformView!).AppWindow.RequestClose();
         else Devices.Print($"not understood now: {command}");
@@ -45,7 +45,7 @@ static bool Set(View view, string text)
 {
     if (view is InputView input) input.Text = text;
     else if (view is CheckBox box && bool.TryParse(text, out var isChecked)) box.IsChecked = isChecked;
-    else if (view is Picker picker && picker.Items.Contains(text)) picker.SelectedIndex = picker.Items.IndexOf(text);
+    else if (view is Picker picker && picker.Items.IndexOf(text) is >= 0 and var index) picker.SelectedIndex = index;
     else return false;
     return true;
 }
