@@ -8,6 +8,7 @@ namespace Windows.Graphics
 {
     public record struct SizeInt32(int Width, int Height);
     public record struct PointInt32(int X, int Y);
+    public record struct RectInt32(int X, int Y, int Width, int Height);
 }
 
 namespace Microsoft.UI
@@ -52,7 +53,7 @@ namespace Microsoft.UI.Windowing
     public class DisplayArea
     {
         public static DisplayArea Primary { get; } = new();
-        public SizeInt32 WorkArea { get; } = new(1920, 1040);
+        public RectInt32 WorkArea { get; } = new(0, 0, 1920, 1040);
     }
 
     public class AppWindow

@@ -25,6 +25,9 @@ public class AppTests
         await MainThread.InvokeOnMainThreadAsync(() => tray.Raise("SettingsRequested", EventArgs.Empty));
         Assert.True(appWindow.IsVisible);
         Assert.Equal(2, await MainThread.InvokeOnMainThreadAsync(() => Application.Current!.Windows.Count));
+
+        AppContext.SetData("APP_CONTEXT_BASE_DIRECTORY", "/proc/");
+        await MainThread.InvokeOnMainThreadAsync(TestHost.Get<Client.Views.SettingsPage>);
     }
 
     [Fact]

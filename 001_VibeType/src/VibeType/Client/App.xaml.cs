@@ -158,10 +158,10 @@ public partial class App : Application
                 var displayArea = Microsoft.UI.Windowing.DisplayArea.Primary;
                 if (displayArea != null)
                 {
-                    // Example: a 1920 by 1040 work area with an 850 by 700 window gives x 535 and
-                    // y 170. The offsets are relative to the work area, not to its origin.
-                    var x = (displayArea.WorkArea.Width - appWindow.Size.Width) / 2;
-                    var y = (displayArea.WorkArea.Height - appWindow.Size.Height) / 2;
+                    // Example: a 1920 by 1040 work area at 0,0 with an 850 by 700 window gives x 535
+                    // and y 170; the work area's origin is added.
+                    var x = displayArea.WorkArea.X + (displayArea.WorkArea.Width - appWindow.Size.Width) / 2;
+                    var y = displayArea.WorkArea.Y + (displayArea.WorkArea.Height - appWindow.Size.Height) / 2;
                     appWindow.Move(new Windows.Graphics.PointInt32(x, y));
                 }
 

@@ -10,16 +10,16 @@ public partial class AppShell : Shell
     {
         try
         {
-            // Start and end markers go to the app folder, so a failure inside InitializeComponent
+            // Start and end markers go to the temp folder, so a failure inside InitializeComponent
             // leaves a trace on disk.
-            var logPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "vibetype_appshell_log.txt");
+            var logPath = Path.Combine(Path.GetTempPath(), "vibetype_appshell_log.txt");
             File.AppendAllText(logPath, "AppShell Constructor Start\n");
             InitializeComponent();
             File.AppendAllText(logPath, "AppShell Constructor End\n");
         }
         catch (Exception ex)
         {
-            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "vibetype_appshell_error.txt"), ex.ToString());
+            File.WriteAllText(Path.Combine(Path.GetTempPath(), "vibetype_appshell_error.txt"), ex.ToString());
             // The error is written to disk, then rethrown so startup still fails as it would
             // without the log.
             throw;

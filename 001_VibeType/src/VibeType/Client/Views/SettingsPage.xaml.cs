@@ -16,7 +16,7 @@ public partial class SettingsPage : ContentPage
         _updateService = updateService;
         try 
         {
-            var logPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "vibetype_settingspage_log.txt");
+            var logPath = Path.Combine(Path.GetTempPath(), "vibetype_settingspage_log.txt");
             File.AppendAllText(logPath, "SettingsPage Constructor Start\n");
             
             InitializeComponent();
@@ -40,7 +40,7 @@ public partial class SettingsPage : ContentPage
         }
         catch (Exception ex)
         {
-            var logPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "vibetype_settingspage_error.txt");
+            var logPath = Path.Combine(Path.GetTempPath(), "vibetype_settingspage_error.txt");
             // Overwrites rather than appends, so the file keeps only the most recent constructor
             // failure; the rethrow still lets the caller see it.
             File.WriteAllText(logPath, ex.ToString());
