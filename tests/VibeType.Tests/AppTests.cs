@@ -28,6 +28,7 @@ public class AppTests
 
         AppContext.SetData("APP_CONTEXT_BASE_DIRECTORY", "/proc/");
         await MainThread.InvokeOnMainThreadAsync(TestHost.Get<Client.Views.SettingsPage>);
+        AppContext.SetData("APP_CONTEXT_BASE_DIRECTORY", null);
     }
 
     [Fact]
