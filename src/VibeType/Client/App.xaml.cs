@@ -55,7 +55,7 @@ public partial class App : Application
             // Disposal runs before Environment.Exit because Exit skips normal shutdown of the
             // engine and the tray icon.
             _orchestrator.Dispose();
-            ((IDisposable)_trayIcon).Dispose();
+            _trayIcon.Dispose();
             Environment.Exit(0);
         };
 
@@ -120,8 +120,7 @@ public partial class App : Application
         // second.
         if (_settingsWindow != null)
         {
-            var existingPlatformWindow = _settingsWindow.Handler?.PlatformView as Microsoft.UI.Xaml.Window;
-            if (existingPlatformWindow != null)
+            if (_settingsWindow.Handler?.PlatformView is Microsoft.UI.Xaml.Window existingPlatformWindow)
             {
                 var hwnd = WindowNative.GetWindowHandle(existingPlatformWindow);
                 var windowId = Microsoft.UI.Win32Interop.GetWindowIdFromWindow(hwnd);
@@ -131,7 +130,7 @@ public partial class App : Application
             return;
         }
 
-        var page = Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<VibeType.Client.Views.SettingsPage>(_serviceProvider);
+        var page = _serviceProvider.GetRequiredService<SettingsPage>();
         _settingsWindow = new Microsoft.Maui.Controls.Window(page)
         {
             Title = "VibeType Settings",
@@ -150,19 +149,19 @@ public partial class App : Application
         {
             if (_settingsWindow.Handler.PlatformView is Microsoft.UI.Xaml.Window nativeWindow)
             {
-                var hwnd = WinRT.Interop.WindowNative.GetWindowHandle(nativeWindow);
+                var hwnd = WindowNative.GetWindowHandle(nativeWindow);
                 var windowId = Microsoft.UI.Win32Interop.GetWindowIdFromWindow(hwnd);
                 var appWindow = AppWindow.GetFromWindowId(windowId);
 
                 // Center on screen
-                var displayArea = Microsoft.UI.Windowing.DisplayArea.Primary;
+                var displayArea = DisplayArea.Primary;
                 if (displayArea != null)
                 {
                     // Example: a 1920 by 1040 work area at 0,0 with an 850 by 700 window gives x 535
                     // and y 170; the work area's origin is added.
                     var x = displayArea.WorkArea.X + (displayArea.WorkArea.Width - appWindow.Size.Width) / 2;
                     var y = displayArea.WorkArea.Y + (displayArea.WorkArea.Height - appWindow.Size.Height) / 2;
-                    appWindow.Move(new Windows.Graphics.PointInt32(x, y));
+                    appWindow.Move(new PointInt32(x, y));
                 }
 
                 appWindow.Closing += (sender, args) =>
@@ -175,6 +174,6 @@ public partial class App : Application
             }
         };
 
-        Microsoft.Maui.Controls.Application.Current?.OpenWindow(_settingsWindow);
+        Application.Current?.OpenWindow(_settingsWindow);
     }
 }

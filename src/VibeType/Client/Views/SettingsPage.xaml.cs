@@ -119,12 +119,11 @@ public partial class SettingsPage : ContentPage
         }
         finally
         {
-             // Re-enables the button on every path, including failure and a declined update.
-             var button2 = sender as Button;
-            if (button2 != null)
+            // Re-enables the button on every path, including failure and a declined update.
+            if (button != null)
             {
-                button2.IsEnabled = true;
-                button2.Text = "Check for Updates";
+                button.IsEnabled = true;
+                button.Text = "Check for Updates";
             }
         }
     }
