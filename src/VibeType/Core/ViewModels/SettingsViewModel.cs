@@ -8,20 +8,35 @@ using VibeType.Core.Models;
 
 namespace VibeType.Core.ViewModels;
 
-public partial class SettingsViewModel(ISettingsService settingsService, IAutostartService autostartService, IOpenAIService openAIService,
-    ILocalWhisperService localWhisperService, IHistoryService historyService, ISoundService soundService, IGlobalKeyboardHook keyboardHook) : ObservableObject
+public partial class SettingsViewModel : ObservableObject
 {
-    [ObservableProperty] private string[] _availableModels = [];
+    private readonly ISettingsService _settingsService;
+    private readonly IAutostartService _autostartService;
+    private readonly IOpenAIService _openAIService;
+    private readonly ILocalWhisperService _localWhisperService;
+    private readonly IHistoryService _historyService;
+    private readonly ISoundService _soundService;
+    private readonly IGlobalKeyboardHook _keyboardHook;
+
+    [ObservableProperty] private string[] _availableModels;
     [ObservableProperty] private string _statusText = string.Empty;
 
     public SettingsViewModel(ISettingsService settingsService, IAutostartService autostartService, IAudioRecorder audioRecorder, ISystemAudioService systemAudioService,
         IOpenAIService openAIService, ILocalWhisperService localWhisperService, IHistoryService historyService, ISoundService soundService, IGlobalKeyboardHook keyboardHook)
-        : this(settingsService, autostartService, openAIService, localWhisperService, historyService, soundService, keyboardHook)
     {
+        _settingsService = settingsService;
+        _autostartService = autostartService;
+        _openAIService = openAIService;
+        _localWhisperService = localWhisperService;
+        _historyService = historyService;
+        _soundService = soundService;
+        _keyboardHook = keyboardHook;
+        Settings = settingsService.LoadSettings();
         Microphones = audioRecorder.GetMicrophones();
         Profiles = new(Settings.LlmPromptProfiles);
+        IsAutostartEnabled = autostartService.IsAutostartEnabled;
         localWhisperService.SetModel(Settings.LocalModel);
-        AvailableModels = [Settings.LlmModel];
+        _availableModels = [Settings.LlmModel];
         _ = RunAsync(async () =>
         {
             foreach (var device in await systemAudioService.GetOutputDevicesAsync())
@@ -34,10 +49,10 @@ public partial class SettingsViewModel(ISettingsService settingsService, IAutost
     }
 
     public Action? CloseRequested { get; set; }
-    public AppSettings Settings { get; } = settingsService.LoadSettings();
-    public string[] Microphones { get; } = [];
-    public bool IsAutostartEnabled { get; set; } = autostartService.IsAutostartEnabled;
-    public ObservableCollection<LlmPromptProfile> Profiles { get; } = [];
+    public AppSettings Settings { get; }
+    public string[] Microphones { get; }
+    public bool IsAutostartEnabled { get; set; }
+    public ObservableCollection<LlmPromptProfile> Profiles { get; }
     public ObservableCollection<AudioDeviceConfig> AudioDevices { get; } = new();
     public ObservableCollection<RecordingViewModel> Recordings { get; } = new();
     public LocalModelType[] LocalModels { get; } = Enum.GetValues<LocalModelType>();
@@ -56,14 +71,14 @@ public partial class SettingsViewModel(ISettingsService settingsService, IAutost
     // The picker clears its choice while its list is replaced.
     public string? LlmModel { get => Settings.LlmModel; set => Settings.LlmModel = value ?? Settings.LlmModel; }
 
-    public string ModelStatus => localWhisperService.IsModelDownloaded() ? "Downloaded" : "Not downloaded";
+    public string ModelStatus => _localWhisperService.IsModelDownloaded() ? "Downloaded" : "Not downloaded";
 
     public LocalModelType LocalModel
     {
         get => Settings.LocalModel;
         set
         {
-            localWhisperService.SetModel(Settings.LocalModel = value);
+            _localWhisperService.SetModel(Settings.LocalModel = value);
             OnPropertyChanged(nameof(ModelStatus));
         }
     }
@@ -72,7 +87,7 @@ public partial class SettingsViewModel(ISettingsService settingsService, IAutost
     private Task RefreshModels() => RunAsync(async () =>
     {
         var chosen = Settings.LlmModel;
-        AvailableModels = await openAIService.GetAvailableModelsAsync(Settings.OpenAIApiKey);
+        AvailableModels = await _openAIService.GetAvailableModelsAsync(Settings.OpenAIApiKey);
         LlmModel = chosen;
         OnPropertyChanged(nameof(LlmModel));
     });
@@ -80,27 +95,27 @@ public partial class SettingsViewModel(ISettingsService settingsService, IAutost
     [RelayCommand]
     private Task DownloadModel() => RunAsync(async () =>
     {
-        await localWhisperService.DownloadModelAsync(new Progress<int>(percent => StatusText = $"Downloading model: {percent}%"));
+        await _localWhisperService.DownloadModelAsync(new Progress<int>(percent => StatusText = $"Downloading model: {percent}%"));
         OnPropertyChanged(nameof(ModelStatus));
     });
 
     [RelayCommand] private void AddProfile() => Profiles.Add(new LlmPromptProfile { Name = "New profile" });
     [RelayCommand] private void RemoveProfile(LlmPromptProfile profile) => Profiles.Remove(profile);
     [RelayCommand] private void ToggleRecording(RecordingViewModel row) => row.IsExpanded = !row.IsExpanded;
-    [RelayCommand] private Task PlayRecording(RecordingViewModel row) => RunAsync(() => soundService.PlayAudioFile(row.Model.AudioPath));
-    [RelayCommand] private void StopPlayback() => soundService.StopPlayback();
+    [RelayCommand] private Task PlayRecording(RecordingViewModel row) => RunAsync(() => _soundService.PlayAudioFile(row.Model.AudioPath));
+    [RelayCommand] private void StopPlayback() => _soundService.StopPlayback();
 
     [RelayCommand]
     private async Task DeleteRecording(RecordingViewModel row)
     {
-        await historyService.DeleteRecordingAsync(row.Model.Id);
+        await _historyService.DeleteRecordingAsync(row.Model.Id);
         Recordings.Remove(row);
     }
 
     [RelayCommand]
     private async Task ClearHistory()
     {
-        await historyService.ClearHistoryAsync();
+        await _historyService.ClearHistoryAsync();
         Recordings.Clear();
     }
 
@@ -109,10 +124,10 @@ public partial class SettingsViewModel(ISettingsService settingsService, IAutost
     {
         Settings.LlmPromptProfiles = Profiles.ToList();
         Settings.AudioDevices = AudioDevices.ToList();
-        settingsService.SaveSettings(Settings);
-        autostartService.IsAutostartEnabled = IsAutostartEnabled;
-        keyboardHook.SetHotkeyCombo(Settings.HotkeyCombo);
-        keyboardHook.SetSecondaryHotkeyCombo(Settings.SecondaryHotkeyCombo);
+        _settingsService.SaveSettings(Settings);
+        _autostartService.IsAutostartEnabled = IsAutostartEnabled;
+        _keyboardHook.SetHotkeyCombo(Settings.HotkeyCombo);
+        _keyboardHook.SetSecondaryHotkeyCombo(Settings.SecondaryHotkeyCombo);
         CloseRequested?.Invoke();
     }
 
